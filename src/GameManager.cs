@@ -89,6 +89,9 @@ public class GameManager : MonoBehaviour {
 
 	void StartFlying() {
 		// A fresh texture per flight, so the end screen shows a thumbnail from this run only.
+		if(TextureThumbnail != null) {
+			Destroy(TextureThumbnail);
+		}
 		TextureThumbnail = new Texture2D(256, 256);
 		Everyplay.SetThumbnailTargetTexture(TextureThumbnail);
 		Everyplay.StartRecording();

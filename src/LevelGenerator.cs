@@ -162,7 +162,7 @@ public class LevelGenerator : MonoBehaviour {
 
 			float x = 0f;
 			if(i == 0) {
-				startPosX = Random.Range(-borderMaxX, borderMaxX);
+				x = Random.Range(-borderMaxX, borderMaxX);
 			}
 
 			if(i > 0) {

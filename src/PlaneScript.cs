@@ -176,6 +176,9 @@ public class PlaneScript : MonoBehaviour {
 	}
 
 	void Crash() {
+		if(State == PlaneState.Crashed) {
+			return;
+		}
 		State = PlaneState.Crashed;
 
 		SetRandomDirection();
@@ -189,6 +192,7 @@ public class PlaneScript : MonoBehaviour {
 	}
 
 	public void NewGame(bool resetcamera) {
+		CancelInvoke("Crashed");
 		transform.position = OriginalPosition;
 		transform.rotation = Quaternion.identity;
 		if(resetcamera) {

@@ -15,8 +15,8 @@ public class WaterOffset : MonoBehaviour
 	void FixedUpdate () 
 	{
 		// Offsets grow without bound while running.
-		curX += Time.smoothDeltaTime * speedX;
-		curY += Time.smoothDeltaTime * speedY;
+		curX += Time.fixedDeltaTime * speedX;
+		curY += Time.fixedDeltaTime * speedY;
 		renderer.material.SetTextureOffset ("_MainTex", new Vector2(curX, curY) );
 	}
 }

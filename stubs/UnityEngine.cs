@@ -66,7 +66,9 @@ namespace UnityEngine {
 		/// Takes effect at the end of the frame.
 		/// </summary>
 		public static void Destroy(Object obj) {
-			Engine.destroyed.Add((GameObject)obj);
+			if(obj is GameObject gameObject) {
+				Engine.destroyed.Add(gameObject);
+			}
 		}
 	}
 
@@ -127,6 +129,10 @@ namespace UnityEngine {
 	public class MonoBehaviour : Component {
 		public void Invoke(string methodName, float time) {
 			Engine.invokes.Add((this, methodName, Time.time + time));
+		}
+
+		public void CancelInvoke(string methodName) {
+			Engine.invokes.RemoveAll(i => i.behaviour == this && i.method == methodName);
 		}
 	}
 
@@ -307,6 +313,8 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time { get; internal set; }
 		public static float smoothDeltaTime { get; internal set; }
+		// The stand-in runs one physics step a frame.
+		public static float fixedDeltaTime => smoothDeltaTime;
 	}
 
 	public enum KeyCode {

@@ -149,6 +149,7 @@ public class JobTests : SceneTest {
 		Assert.True(pylon.GetComponent<AudioSource>().isPlaying && Game.AudioCrash.isPlaying);
 		Assert.Equal(PlaneScript.PlaneState.Crashed, Plane.State);
 		Assert.Equal(Plane.transform.position, Engine.Objects.Single(o => o.name == "ParticleHitPylon(Clone)").transform.position);
+		Hit(pylon, 1);
 
 		Frames(19);
 		Assert.False(Game.CanvasEndGame.activeSelf);
@@ -163,7 +164,7 @@ public class JobTests : SceneTest {
 		Assert.True(Game.PanelShareReplay.activeSelf);
 		Assert.NotNull(Game.ImageThumbnail.texture);
 		Assert.True(Game.AdManager.BannerShown);
-		Assert.Contains("Ad: interstitial", Engine.Log);
+		Assert.Single(Engine.Log, "Ad: interstitial");
 		long reported = 0;
 		NPBinding.GameServices.CreateLeaderboardWithGlobalID("High Score").LoadPlayerCenteredScores((scores, best, error) => reported = best.Value);
 		Assert.Equal(1, reported);
@@ -197,6 +198,13 @@ public class JobTests : SceneTest {
 		Assert.Equal(PlaneScript.PlaneState.Idle, Plane.State);
 		Assert.Equal(new Vector3(0, 5, -20), Plane.transform.position);
 		Assert.True(Plane.StaticObjects.position.z > 10);
+
+		Fly();
+		Hit(PylonAt(0), 1);
+		Engine.Frame(0.1f, false, KeyCode.Escape);
+		Frames(21);
+		Assert.True(Game.CanvasMenu.activeSelf);
+		Assert.False(Game.CanvasEndGame.activeSelf);
 	}
 
 	[Fact]
