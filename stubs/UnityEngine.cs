@@ -63,7 +63,7 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// Takes effect at the end of the frame.
+		/// A GameObject goes at the end of the frame; other objects hold nothing here to free.
 		/// </summary>
 		public static void Destroy(Object obj) {
 			if(obj is GameObject gameObject) {
