@@ -70,9 +70,9 @@ public class PlaneScript : MonoBehaviour {
 		State = PlaneState.Flying;
 
 		// reset X position and rotation
-		Vector3 angles = transform.position;
-		angles.x = 0f;
-		transform.position = angles;
+		Vector3 pos = transform.position;
+		pos.x = 0f;
+		transform.position = pos;
 		transform.eulerAngles = Vector3.zero;
 
 		audio.Play();
